@@ -160,9 +160,9 @@ public class MainController : MonoBehaviour
         Sprite[] list_2 = new Sprite[] { glider, spaceship };
         imgList.Add(list_2);
 
-        Sprite weekender = Resources.Load<Sprite>("经典图案/蜂王梭");
+        Sprite queenBeeShuttle = Resources.Load<Sprite>("经典图案/蜂王梭");
         Sprite gun = Resources.Load<Sprite>("经典图案/高斯帕滑翔机枪");
-        Sprite[] list_3 = new Sprite[] { weekender, gun };
+        Sprite[] list_3 = new Sprite[] { queenBeeShuttle, gun };
         imgList.Add(list_3);
 
         ChooseImportIndex(0);
