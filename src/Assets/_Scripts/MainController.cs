@@ -246,7 +246,7 @@ public class MainController : MonoBehaviour
             CellToggles[i].isOn = li[i];
         }
 
-        ShowSteps.text = (currentStep - getPreviousTimes).ToString() + "/";
+        ShowSteps.text = (currentStep - getPreviousTimes) + "/";
     }
 
     public void NextStep()
@@ -267,7 +267,7 @@ public class MainController : MonoBehaviour
             CellToggles[i].isOn = li[i];
         }
 
-        ShowSteps.text = (currentStep - getPreviousTimes).ToString() + "/";
+        ShowSteps.text = (currentStep - getPreviousTimes) + "/";
     }
 
     public void BackToInit()
@@ -473,7 +473,7 @@ public class MainController : MonoBehaviour
             print("add");
             currentStep++;
             WholeSteps.text = currentStep.ToString();
-            ShowSteps.text = (currentStep - getPreviousTimes).ToString() + "/";
+            ShowSteps.text = (currentStep - getPreviousTimes) + "/";
         }
     }
 
